@@ -1,0 +1,7 @@
+namespace SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Models.AuthInfo
+{
+    public class PasswordAuthInfo : SshAuthInfo
+    {
+        public String Password = "";
+    }
+}

@@ -1,0 +1,16 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace SylaLix.Desktop.Core.Services.Utils.Files.Results
+{
+    public class FileResult
+    {
+        public  FileOperationStatus Status { get; }
+        public String SourcePath { get; }
+
+        public FileResult([NotNull] String sourcePath, FileOperationStatus status)
+        {
+            SourcePath = sourcePath;
+            Status = status;
+        }
+    }
+}

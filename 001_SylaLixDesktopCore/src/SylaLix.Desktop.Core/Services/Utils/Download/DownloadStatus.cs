@@ -1,0 +1,9 @@
+namespace SylaLix.Desktop.Core.Services.Utils.Download;
+
+public enum DownloadStatus
+{
+    Ok,
+    BadUri,
+    ConnectionError,
+    UnknownError
+}

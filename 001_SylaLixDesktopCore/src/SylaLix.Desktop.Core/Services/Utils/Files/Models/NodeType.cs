@@ -1,0 +1,7 @@
+namespace SylaLix.Desktop.Core.Services.Utils.Files.Models;
+
+public enum NodeType
+{
+    File,
+    Directory
+}

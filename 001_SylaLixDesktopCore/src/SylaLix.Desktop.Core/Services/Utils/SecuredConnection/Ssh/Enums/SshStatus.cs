@@ -1,0 +1,7 @@
+namespace SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Ssh.Enums;
+
+public enum SshStatus
+{
+    Ok,
+    Failed
+}
