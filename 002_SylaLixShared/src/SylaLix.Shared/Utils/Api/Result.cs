@@ -6,6 +6,13 @@ namespace SylaLix.Shared.Utils.Api
         private int DataTotalCount { get; init; }
         public T? Data { get; private init; }
 
+        public DataResult(T? data, int dataTotalCount, string? dataError)
+        {
+            Data = data;
+            DataTotalCount = dataTotalCount;
+            DataError = dataError;
+        }
+
         public string? GetDataOrErrorCode(out T? data, out int dataTotalCount)
         {
             data = Data;

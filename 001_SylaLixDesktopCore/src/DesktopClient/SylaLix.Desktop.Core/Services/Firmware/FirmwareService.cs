@@ -252,7 +252,7 @@ public class FirmwareService : IFirmwareService
             info = await _firmwareApi.GetLatestFirmwareAsync<Response<TableFirmware>>()
                 .ConfigureAwait(false);
 
-            if (info.Status != RequestStatus.Ok)
+            if (info.Status != (int)RequestStatus.Ok)
             {
                 _log.LogError("Could not get latest firmware from the server");
                 return new UpdateSessionResult(session, UpdateStatus.NoFirmware);
@@ -540,7 +540,7 @@ public class FirmwareService : IFirmwareService
         // Process
         var result = await connection.UploadFileAsync(filePath, remotePath, true);
 
-        return result.SftpStatus != SftpStatusCode.Ok ? result.SecuredRequestStatus : RequestStatus.Ok;
+        return result.SftpStatus != Utils.SecuredConnection.Sftp.Enums.SftpStatus.Ok ? result.SecuredRequestStatus : RequestStatus.Ok;
     }
 
     /// <summary>

@@ -2,12 +2,12 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace SylaLix.Desktop.Core.Services.Utils.Files.Results
 {
-    public class FileResult
+    public partial class FileResult
     {
         public  FileOperationStatus Status { get; }
         public String SourcePath { get; }
 
-        public FileResult([NotNull] String sourcePath, FileOperationStatus status)
+        public FileResult([NotNull] String sourcePath, FileOperationStatus status) : this(status)
         {
             SourcePath = sourcePath;
             Status = status;

@@ -17,9 +17,9 @@ namespace SylaLix.Shared.Utils.Models.Cryptography
             for (int i = 0; i < hash.Length; i++)
             {
                 int num = hash[i] >> 4;
-                chars[i * 2] = (char)(add + num + ((num - 10 >> 31) & -7));
+                chars[i * 2] = (char)(add + num + ((num - 10 >> 31) & (48 - add)));
                 num = hash[i] & 0xF;
-                chars[i * 2 + 1] = (char)(add + num + ((num - 10 >> 31) & -7));
+                chars[i * 2 + 1] = (char)(add + num + ((num - 10 >> 31) & (48 - add)));
             }
 
             return new string(chars);

@@ -55,7 +55,7 @@ public class DownloadService : IDownloadService
             Directory.CreateDirectory(directory);
 
             var streamFileResult = _fileService.OpenFileStream(path, FileMode.Create);
-            if (streamFileResult.Status != Files.Results.StreamStatus.Ok)
+            if (streamFileResult.Status != FileOperationStatus.Ok)
             {
                 throw new Exception("Couldn't open file " + path);
             }

@@ -1,6 +1,6 @@
 namespace SylaLix.Desktop.Core.Services.Utils.Files.Results;
 
-public class FileResult(FileOperationStatus status, string message = "")
+public partial class FileResult(FileOperationStatus status, string message = "")
 {
     public FileOperationStatus FileOperationStatus { get; } = status;
     public string Message { get; } = message;

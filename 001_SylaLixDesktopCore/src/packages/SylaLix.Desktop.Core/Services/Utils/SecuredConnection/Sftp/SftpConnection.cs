@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using SylaLix.Desktop.Core.Services.Utils.Files;
 using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Enums;
 using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Models.AuthInfo;
-using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Models.Results;
+using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Models;
 using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Sftp.Enums;
 using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Sftp.Models;
 using SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Sftp.Results;
@@ -210,7 +210,7 @@ public class SftpConnection : ISftpConnection
     public async Task<SftpResult> DownloadFileAsync(FtpFile file, string outputPath)
     {
         var res = _fileService.OpenFileStream(outputPath, FileMode.Create);
-        if (res.Status != FileAccessResultStatus.Ok)
+        if (res.Status != FileOperationStatus.Ok)
         {
             return new SftpResult(SftpStatus.PathNotFound, RequestStatus.Failed);
         }
@@ -255,7 +255,7 @@ public class SftpConnection : ISftpConnection
     public async Task<SftpResult> UploadFileAsync(string filePath, string remotePath, bool replace = true)
     {
         var res = _fileService.OpenFileStream(filePath, FileMode.Open);
-        if (res.Status != FileAccessResultStatus.Ok)
+        if (res.Status != FileOperationStatus.Ok)
         {
             return new SftpResult(SftpStatus.PathNotFound, RequestStatus.Failed);
         }

@@ -10,10 +10,10 @@ public class FsPermission
 
     public static Permission GetPermission(bool r, bool w, bool x)
     {
-        return Permission.Zero
-               | (r ? Permission.R : Permission.Zero)
-               | (w ? Permission.W : Permission.Zero)
-               | (x ? Permission.X : Permission.Zero);
+        return Permission.None
+               | (r ? Permission.Read : Permission.None)
+               | (w ? Permission.Write : Permission.None)
+               | (x ? Permission.Execute : Permission.None);
     }
 }
 

@@ -1,0 +1,9 @@
+namespace SylaLix.Shared.Utils.Models.Compression
+{
+    public enum ArchiveFormat
+    {
+        Zip,
+        GZip,
+        Tar
+    }
+}

@@ -1,0 +1,8 @@
+namespace SylaLix.Shared.Utils.Models.Compression
+{
+    public enum EntryType
+    {
+        File,
+        Directory
+    }
+}
