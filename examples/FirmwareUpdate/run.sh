@@ -7,5 +7,5 @@ dotnet build stubs/api -v q -nologo
 dotnet run --no-build --project stubs/api -- 5080 stubs/api/firmware &
 api=$!
 trap 'kill $api' EXIT
-until curl -s -o /dev/null http://127.0.0.1:5080/; do sleep 0.2; done
+for _ in $(seq 150); do curl -s -o /dev/null http://127.0.0.1:5080/ && break; sleep 0.2; done
 dotnet run --project examples/FirmwareUpdate -- http://127.0.0.1:5080/
