@@ -74,14 +74,16 @@ public sealed class ArchiveTests : IDisposable
         var stream = new MemoryStream();
 
         var archive = ScWritableArchive.OpenArchive(stream, format);
-        archive.AddEntry(file, "a.txt");
+        archive.AddEntry(file, "docs/a.txt");
         archive.AddEntry(new MemoryStream("from a stream"u8.ToArray()), "b.txt");
         archive.AddEntry(new MemoryStream("removed"u8.ToArray()), "c.txt");
         archive.RemoveEntry(removed);
         archive.Save();
 
         var read = ScArchive.OpenArchive(new MemoryStream(stream.ToArray()));
-        Assert.Equal("a.txt=from a file,b.txt=from a stream", Read(read));
+        Assert.Equal("b.txt=from a stream,docs/a.txt=from a file", Read(read));
+        read.ExtractAll(Path.Combine(_folder, "target"));
+        Assert.Equal("from a file", File.ReadAllText(Path.Combine(_folder, "target", "docs", "a.txt")));
     }
 
     [Fact]

@@ -68,8 +68,12 @@ namespace SylaLix.Shared.Utils.Models.Compression
                 Directory.CreateDirectory(GetEntryPath(directory, entry.Key));
 
             foreach (var entry in Files)
-                entry.Entry.WriteToFile(GetEntryPath(directory, entry.Key),
+            {
+                var path = GetEntryPath(directory, entry.Key);
+                Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+                entry.Entry.WriteToFile(path,
                     new SharpCompress.Common.ExtractionOptions { Overwrite = true });
+            }
         }
 
         private static string GetEntryPath(string directory, string key)
