@@ -3,6 +3,7 @@ using Microsoft.Extensions.Options;
 using SylaLix.Desktop.Core.Constants;
 using SylaLix.Desktop.Core.Services.Utils.Download;
 using SylaLix.Desktop.Core.Services.Utils.Files;
+using SylaLix.Desktop.Core.Services.Utils.Files.Models;
 
 namespace SylaLix.Tests.Desktop;
 
@@ -24,9 +25,13 @@ public sealed class FileServiceTests : IDisposable
         Assert.Equal(FileOperationStatus.Ok, _files.SaveFile(text, "one", null, SaveParams.UseTemp).Status);
         Assert.Equal(FileOperationStatus.Ok, (await _files.SaveFileAsync(text, " two", Encoding.UTF8, SaveParams.AddToEnd)).Status);
         Assert.Equal("one two", _files.ReadFileAsString(text).Content);
+        _files.SaveFile(text, " é", null, SaveParams.UseTemp | SaveParams.AddToEnd);
+        Assert.Equal("one two é", _files.ReadFileAsString(text).Content);
         Assert.False(_files.FileExists(text + ".tmp"));
         _files.SaveFile(text, "three");
         Assert.Equal("three", (await _files.ReadFileAsStringAsync(text)).Content);
+        await _files.SaveFileAsync(text, "four é");
+        Assert.Equal("four é", (await _files.ReadFileAsStringAsync(text)).Content);
 
         var bytes = PathOf("bytes.bin");
         _files.SaveFile(bytes, [1, 2]);
@@ -38,6 +43,9 @@ public sealed class FileServiceTests : IDisposable
         var nested = PathOf("new" + _files.Separator + "stream.bin");
         Assert.Equal(FileOperationStatus.Ok, (await _files.SaveFileAsync(nested, new MemoryStream([6]))).Status);
         await _files.SaveFileAsync(stream, _files.OpenFileStream(nested, FileMode.Open).Stream, SaveParams.AddToEnd);
+        var bare = "SylaLix.Tests-" + Guid.NewGuid();
+        Assert.Equal(FileOperationStatus.Ok, (await _files.SaveFileAsync(bare, new MemoryStream([7]))).Status);
+        File.Delete(bare);
         Assert.Equal([4, 5, 6], (await _files.ReadFileAsByteArrayAsync(stream)).Content);
     }
 
@@ -56,6 +64,15 @@ public sealed class FileServiceTests : IDisposable
 
         Assert.Equal(SystemVariables.LocalAppDataFolder + _files.Separator + "SylaLix.Tests", _files.GetLocalAppDataFolder().SourcePath);
         Assert.Equal(AppContext.BaseDirectory, _files.GetAppExecutableFolder().SourcePath);
+    }
+
+    [Fact]
+    public void FsNodeCollection_SplitsPathsIntoFoldersAndFiles()
+    {
+        var nodes = new FsNodeCollection(["dir\\", "dir\\sub\\file.txt"], '\\').GetNodes();
+
+        Assert.Equal([("dir", NodeType.Directory), ("dir\\sub", NodeType.Directory), ("dir\\sub\\file.txt", NodeType.File)],
+            nodes.Select(i => (i.FullName, i.Type)));
     }
 
     [Fact]
@@ -87,11 +104,14 @@ public sealed class DownloadServiceTests : IDisposable
     }
 
     [Fact]
-    public async Task Download_ConnectionErrorForAnHttpErrorStatus()
+    public async Task Download_ConnectionErrorForAnHttpErrorStatusOrARefusedConnection()
     {
         var result = await _client.Download.DownloadAsync(new Uri(_client.Api.BaseAddress + "firmwares/files/missing.tar"),
             Path.Combine(_client.ServedFolder, "missing.tar"));
+        var refused = await _client.Download.DownloadAsync(new Uri($"http://127.0.0.1:{TestClient.FreePort()}/1.0.0.tar"),
+            Path.Combine(_client.ServedFolder, "refused.tar"));
 
         Assert.Equal(DownloadStatus.ConnectionError, result.Status);
+        Assert.Equal(DownloadStatus.ConnectionError, refused.Status);
     }
 }

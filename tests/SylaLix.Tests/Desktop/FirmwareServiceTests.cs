@@ -63,8 +63,9 @@ public sealed class FirmwareServiceTests : IDisposable
     {
         _client.ServeFirmware("1.2.3");
 
-        await DownloadedSessionAsync();
+        var session = await DownloadedSessionAsync();
 
+        Assert.Equal(UpdateStatus.HaveLatestOnPc, (await _client.Firmware.GetLatestFirmwareVersionAsync(session)).Status);
         Assert.True(File.Exists(Path.Combine(_client.LocalFirmwareFolder, "1.2.3.tar")));
         Assert.Equal("1.2.3", File.ReadAllText(Path.Combine(_client.LocalFirmwareFolder, "1.2.3", ".version")));
         Assert.True(File.Exists(Path.Combine(_client.LocalFirmwareFolder, "1.2.3", "fw")));
@@ -131,19 +132,25 @@ public sealed class FirmwareServiceTests : IDisposable
         Assert.Equal(UpdateStatus.ConnectingPedalError, (await client.Firmware.ConnectToThePedalAsync(session)).Status);
     }
 
-    [Fact]
-    public async Task Upload_SendsEveryUnpackedFileToThePedal()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task Upload_SendsEveryUnpackedFileToThePedal(bool withStSpin)
     {
-        _client.ServeFirmware("2.0.0");
+        if (withStSpin)
+            _client.ServeFirmware("2.0.0");
+        else
+            _client.ServeFirmware("2.0.0", ("fw", "fw alone " + Guid.NewGuid()), (".version", "2.0.0"));
         var session = await DownloadedSessionAsync();
         Assert.Equal(UpdateStatus.Ok, (await _client.Firmware.ConnectToThePedalAsync(session)).Status);
 
         Assert.Equal(UpdateStatus.Ok, (await _client.Firmware.UploadFirmwareToThePedalAsync(session)).Status);
         _client.Firmware.Disconnect(session);
 
-        foreach (var name in new[] { "fw", "stspin", ".version" })
-            Assert.Equal(File.ReadAllText(Path.Combine(_client.LocalFirmwareFolder, "2.0.0", name)),
-                File.ReadAllText(Pedal.Folder + name));
+        var unpacked = Directory.GetFiles(Path.Combine(_client.LocalFirmwareFolder, "2.0.0"));
+        Assert.Equal(withStSpin ? 3 : 2, unpacked.Length);
+        foreach (var file in unpacked)
+            Assert.Equal(File.ReadAllText(file), File.ReadAllText(Pedal.Folder + Path.GetFileName(file)));
     }
 
     [Fact]

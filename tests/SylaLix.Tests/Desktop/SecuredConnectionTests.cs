@@ -83,12 +83,15 @@ public sealed class SftpTests : IDisposable
     {
         byte[] content = [1, 2, 3, 42];
         Assert.Equal(RequestStatus.Ok, (await _connection.ConnectAsync()).SecuredRequestStatus);
-        Assert.Equal(SftpStatus.Ok, (await _connection.ChangeDirectoryAsync("/var/lib/sylalix-pedal", true)).SftpStatus);
+        Assert.Equal(SftpStatus.Ok, (await _connection.ChangeDirectoryAsync("/var/lib", true)).SftpStatus);
+        Assert.Equal(SftpStatus.Ok, (await _connection.ChangeDirectoryAsync("sylalix-pedal", false)).SftpStatus);
         var folder = _connection.Files.OfType<FtpDirectory>().Single(i => i.Name == "firmware");
 
         Assert.Equal(SftpStatus.Ok, (await _connection.UploadFileAsync(Pedal.Folder + _name + ".a", new MemoryStream(content))).SftpStatus);
         await File.WriteAllBytesAsync(_local, content);
         Assert.Equal(SftpStatus.Ok, (await _connection.UploadFileAsync(_local, Pedal.Folder + _name + ".b")).SftpStatus);
+        Assert.NotEqual(SftpStatus.Ok, (await _connection.UploadFileAsync(Pedal.Folder + _name + ".a", new MemoryStream([9]), false)).SftpStatus);
+        Assert.NotEqual(SftpStatus.Ok, (await _connection.UploadFileAsync(_local, Pedal.Folder + _name + ".b", false)).SftpStatus);
 
         Assert.Equal(SftpStatus.Ok, (await _connection.ChangeDirectoryAsync(folder)).SftpStatus);
         Assert.Equal(folder.FullPath, _connection.CurrentDirectory);

@@ -78,10 +78,16 @@ public sealed class ArchiveTests : IDisposable
         archive.AddEntry(new MemoryStream("from a stream"u8.ToArray()), "b.txt");
         archive.AddEntry(new MemoryStream("removed"u8.ToArray()), "c.txt");
         archive.RemoveEntry(removed);
+        Assert.Equal(["docs/a.txt", "b.txt"], archive.Entries.Select(i => i.Key));
         archive.Save();
 
+        stream.Position = 0;
+        var reopened = ScWritableArchive.OpenArchive(stream, format);
+        reopened.AddEntry(new MemoryStream("added later"u8.ToArray()), "d.txt");
+        reopened.Save();
+
         var read = ScArchive.OpenArchive(new MemoryStream(stream.ToArray()));
-        Assert.Equal("b.txt=from a stream,docs/a.txt=from a file", Read(read));
+        Assert.Equal("b.txt=from a stream,d.txt=added later,docs/a.txt=from a file", Read(read));
         read.ExtractAll(Path.Combine(_folder, "target"));
         Assert.Equal("from a file", File.ReadAllText(Path.Combine(_folder, "target", "docs", "a.txt")));
     }

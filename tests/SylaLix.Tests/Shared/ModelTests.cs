@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using SylaLix.Shared.PublicApi.SendOwl;
@@ -16,6 +17,11 @@ public class ModelTests
         const string abc = "BA7816BF8F01CFEA414140DE5DAE2223B00361A396177A9CB410FF61F20015AD";
         Assert.Equal(abc, Hash.Sha256(new MemoryStream("abc"u8.ToArray())));
         Assert.Equal(abc.ToLowerInvariant(), Hash.Sha256(new MemoryStream("abc"u8.ToArray()), false));
+
+        var data = new byte[1 << 20];
+        var hashes = new string[32];
+        Parallel.For(0, hashes.Length, i => hashes[i] = Hash.Sha256(new MemoryStream(data)));
+        Assert.All(hashes, hash => Assert.Equal(Convert.ToHexString(SHA256.HashData(data)), hash));
     }
 
     [Fact]

@@ -124,7 +124,7 @@ public class FirmwareService : IFirmwareService
         if (session == null)
             throw new ArgumentException("Update session is null.");
 
-        session.HaveLocalFirmwares = _fileService.FileExists(session.LocalSavePath);
+        session.HaveLocalFirmwares = _fileService.FileExists(session.LocalSavePath + FirmwareArchiveData.VersionFile);
 
         if (!session.HaveLocalFirmwares)
         {
@@ -135,7 +135,7 @@ public class FirmwareService : IFirmwareService
         }
 
         _log.LogTrace("Taking hash of local firmware version...");
-        session.LocalFirmwareHash = await Sha256Async(session.LocalSavePath);
+        session.LocalFirmwareHash = await Sha256Async(session.LocalSavePath + FirmwareArchiveData.VersionFile);
         _log.LogTrace("Local firmware hash: {Hash}", session.LocalFirmwareHash);
     }
 
@@ -147,12 +147,12 @@ public class FirmwareService : IFirmwareService
     {
         _log.LogInformation("Seeking for pedal network interfaces...");
 
-        var pinger = new Ping();
+        using var pinger = new Ping();
 
         // We will try the connection several times
         for (var attempt = 0; attempt < ConnectionAttempts; attempt++)
         {
-            var result = await pinger.SendPingAsync(_appSettings.Ip, 2);
+            var result = await pinger.SendPingAsync(_appSettings.Ip, 2000);
 
             if (result.Status == IPStatus.Success)
             {
@@ -372,6 +372,7 @@ public class FirmwareService : IFirmwareService
         }
 
 
+        session.HaveLocalFirmwares = true;
         session.DownloadedLatestFirmware = true;
 
         return new UpdateSessionResult(session, UpdateStatus.Ok);
@@ -479,7 +480,7 @@ public class FirmwareService : IFirmwareService
         {
             if (file.FullName.EndsWith(FirmwareArchiveData.VersionFile))
                 foundStm32Firmware = true;
-            else if (!file.FullName.EndsWith(FirmwareArchiveData.FirmwareFile))
+            else if (file.FullName.EndsWith(FirmwareArchiveData.FirmwareFile))
                 foundStSpinFirmware = true;
         }
 

@@ -16,13 +16,15 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files.Models
         public void AddNode(String node, String entryPrefix="")
         {
             int index=node.IndexOf(Separator);
-            if (index != -1&& index!=node.Length-1)
+            if (index != -1)
             {
                 String name = node[..index];
                 FsNode? contained=this.GetValueOrDefault(name);
                 FsNode newNode = contained ?? new FsNode(){Name=name, FullName = entryPrefix + name, Type=NodeType.Directory};
                 String path=node.Substring(index+1,node.Length-name.Length-1);
-                newNode.Children.AddNode(path, $"{entryPrefix}{name}{Separator}");
+                newNode.Children.Separator = Separator;
+                if (path.Length > 0)
+                    newNode.Children.AddNode(path, $"{entryPrefix}{name}{Separator}");
                 if (contained == null)
                 {
                     Add(newNode.Name,newNode);

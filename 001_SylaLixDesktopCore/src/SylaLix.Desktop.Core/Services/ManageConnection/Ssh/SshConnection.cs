@@ -127,7 +127,7 @@ public class SshConnection : ISshConnection
             if (!Connected)
                 return new SshResult<string>(SshStatus.Failed, RequestStatus.NotConnected);
 
-            var sshCommand = _client.CreateCommand(command);
+            using var sshCommand = _client.CreateCommand(command);
             string? result = await Task.Run(() =>
             {
                 sshCommand.Execute();
@@ -162,6 +162,7 @@ public class SshConnection : ISshConnection
             if (!Connected)
                 return new SshResult(SshStatus.Failed, RequestStatus.NotConnected);
 
+            ConsoleStream?.Close();
             ConsoleStream = _client.CreateShellStream(TerminalName, 80, 24, 0, 0, BufferSize);
             await ConsoleStream.WriteAsync(ReadOnlyMemory<byte>.Empty);
             ShellParams = shellParams;

@@ -107,7 +107,7 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
         {
             try
             {
-                encoding ??= Encoding.ASCII;
+                encoding ??= Encoding.UTF8;
                 return new StringFileResult(File.ReadAllText(path, encoding), encoding, path, FileOperationStatus.Ok);
             }
             catch (IOException e)
@@ -132,7 +132,7 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
         {
             try
             {
-                encoding ??= Encoding.ASCII;
+                encoding ??= Encoding.UTF8;
                 return new StringFileResult(await File.ReadAllTextAsync(path,encoding), encoding, path, FileOperationStatus.Ok);
             }
             catch (IOException e)
@@ -205,12 +205,16 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
         {
             try
             {
-                encoding ??= Encoding.ASCII;
+                encoding ??= new UTF8Encoding(false);
                 string finalPath = path;
                 bool useTemp = saveParams.HasFlag(SaveParams.UseTemp);
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
 
                 using (var stream = File.Open(finalPath, FileMode.OpenOrCreate))
@@ -262,6 +266,10 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
 
                 using (var stream = File.Open(finalPath, FileMode.OpenOrCreate))
@@ -313,6 +321,10 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
                 using (var stream = File.Open(finalPath, FileMode.OpenOrCreate))
                 {
@@ -355,12 +367,16 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
         {
             try
             {
-                encoding ??= Encoding.ASCII;
+                encoding ??= new UTF8Encoding(false);
                 string finalPath = path;
                 bool useTemp = saveParams.HasFlag(SaveParams.UseTemp);
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
                 await using (var stream = File.Open(finalPath, FileMode.OpenOrCreate))
                 {
@@ -411,6 +427,10 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
                 await using (var stream = File.Open(finalPath, FileMode.OpenOrCreate))
                 {
@@ -461,11 +481,14 @@ namespace SylaLix.Desktop.Core.Services.Utils.Files
                 if (useTemp)
                 {
                     finalPath += ".tmp";
+                    if (saveParams.HasFlag(SaveParams.AddToEnd) && File.Exists(path))
+                    {
+                        File.Copy(path, finalPath, true);
+                    }
                 }
 
-                int last = path.LastIndexOf(Separator);
-                string directoryPath = path.Substring(0, last);
-                if (!Directory.Exists(directoryPath))
+                string? directoryPath = Path.GetDirectoryName(path);
+                if (!string.IsNullOrEmpty(directoryPath) && !Directory.Exists(directoryPath))
                 {
                     Directory.CreateDirectory(directoryPath);
                 }

@@ -36,7 +36,16 @@ namespace SylaLix.Shared.Utils.Models.Compression
             if (!createIfNotExists && !File.Exists(path))
                 throw new Exception($"File {path} not found.");
 
-            return OpenArchive(File.Open(path, FileMode.OpenOrCreate, access), password);
+            var stream = File.Open(path, FileMode.OpenOrCreate, access);
+            try
+            {
+                return OpenArchive(stream, password);
+            }
+            catch
+            {
+                stream.Dispose();
+                throw;
+            }
         }
 
         public static ScArchive OpenArchive(Stream stream, string? password = null)

@@ -56,13 +56,17 @@ namespace SylaLix.Shared.Utils.Models.Compression
 
         public void AddEntry(string filePath, string key)
         {
-            _archive?.AddEntry(key, filePath);
+            var entry = _archive?.AddEntry(key, new FileInfo(filePath));
+            if (entry != null)
+                Entries.Add(new ScArchiveEntry(entry));
         }
 
         public void AddEntry(Stream entryStream, string key)
         {
             entryStream.Position = 0; // seek the start of your stream
-            _archive?.AddEntry(key, entryStream, false, entryStream.Length);
+            var entry = _archive?.AddEntry(key, entryStream, false, entryStream.Length);
+            if (entry != null)
+                Entries.Add(new ScArchiveEntry(entry));
         }
 
         public void RemoveEntry(IArchiveEntry entry)
@@ -73,6 +77,7 @@ namespace SylaLix.Shared.Utils.Models.Compression
                 return;
 
             _archive?.RemoveEntry(foundEntry);
+            Entries.RemoveAll(i => i.Entry == foundEntry);
         }
 
         public static ScWritableArchive OpenArchive(Stream stream, ArchiveFormat format = ArchiveFormat.Zip)
@@ -80,7 +85,9 @@ namespace SylaLix.Shared.Utils.Models.Compression
             if (stream is not { CanRead: true })
                 throw new IOException("Can't read stream to open archive.");
 
-            var archive = SharpCompress.Archives.ArchiveFactory.Create(Types[format]);
+            var archive = stream is { CanSeek: true, Length: > 0 }
+                ? (IWritableArchive)SharpCompress.Archives.ArchiveFactory.Open(stream)
+                : SharpCompress.Archives.ArchiveFactory.Create(Types[format]);
 
             return new ScWritableArchive
             {
@@ -97,6 +104,16 @@ namespace SylaLix.Shared.Utils.Models.Compression
 
         public void Save()
         {
+            if (_stream is { CanSeek: true, Length: > 0 })
+            {
+                // The old entries are read from this stream, so the archive is written elsewhere first
+                var saved = new MemoryStream();
+                Archive?.SaveTo(saved, WriterOptions[_archiveFormat]);
+                _stream.SetLength(0);
+                saved.WriteTo(_stream);
+                return;
+            }
+
             Archive?.SaveTo(_stream, WriterOptions[_archiveFormat]);
         }
 

@@ -5,6 +5,7 @@ namespace SylaLix.Shared.Utils.Models.Cryptography
 {
     public class Hash
     {
+        [System.ThreadStatic]
         private static SHA256? _sha256;
         private static SHA256 HashSha256 => _sha256 ??= SHA256.Create();
 

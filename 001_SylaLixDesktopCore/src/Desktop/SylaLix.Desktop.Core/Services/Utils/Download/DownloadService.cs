@@ -81,7 +81,7 @@ public class DownloadService : IDownloadService
             _log.TraceException(e);
             return new DownloadResult(uri, path, DownloadStatus.BadUri);
         }
-        catch (WebException e)
+        catch (HttpRequestException e)
         {
             _log.LogError("Couldn't download a file: connection error");
             _log.TraceException(e);

@@ -147,7 +147,7 @@ public class SftpConnection : ISftpConnection
                 if (absolute)
                     _client.ChangeDirectory(path);
                 else
-                    _client.ChangeDirectory(CurrentDirectory + path);
+                    _client.ChangeDirectory(CurrentDirectory + "/" + path);
 
                 GetDirectoryInfo();
             });
@@ -226,7 +226,7 @@ public class SftpConnection : ISftpConnection
         {
             await Task.Run(() =>
             {
-                _client.UploadFile(inputStream, path);
+                _client.UploadFile(inputStream, path, replace);
             });
             return new SftpResult(SftpStatus.Ok, RequestStatus.Ok);
         }
@@ -261,7 +261,7 @@ public class SftpConnection : ISftpConnection
         }
 
         await using var inputStream = res.Stream;
-        return await UploadFileAsync(remotePath, inputStream);
+        return await UploadFileAsync(remotePath, inputStream, replace);
     }
 
     public async Task<string> Sha256Async(string remotePath)
