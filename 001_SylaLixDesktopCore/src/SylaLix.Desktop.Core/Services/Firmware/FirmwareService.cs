@@ -325,11 +325,11 @@ public class FirmwareService : IFirmwareService
 
         var uri = new Uri(downloadUrl);
 
-        var individual = uri.Segments.Last(); // the name of the file on the server
+        var fileName = uri.Segments.Last(); // the name of the file on the server
 
         var savePath =
             _localFirmwareFolder +
-            individual;
+            fileName;
 
         _log.LogInformation("Saving to {Path}", savePath);
 
@@ -361,10 +361,10 @@ public class FirmwareService : IFirmwareService
             return new UpdateSessionResult(session, UpdateStatus.BadFirmwareFile);
         }
 
-        // get ".version" file hash, compare it to "latestHash"
-        var info = await Sha256Async(session.LocalSavePath + FirmwareArchiveData.VersionFile);
+        // get ".version" file hash, compare it to the latest firmware hash
+        var hash = await Sha256Async(session.LocalSavePath + FirmwareArchiveData.VersionFile);
 
-        if (!info.Equals(session.LatestFirmwareHash, StringComparison.OrdinalIgnoreCase))
+        if (!hash.Equals(session.LatestFirmwareHash, StringComparison.OrdinalIgnoreCase))
         {
             _log.LogError(
                 "The calculated hash differs from the one stored in the database: the archive is corrupted");
@@ -386,8 +386,8 @@ public class FirmwareService : IFirmwareService
     public async Task<UpdateSessionResult> ConnectToThePedalAsync([NotNull] UpdateSession session)
     {
         _log.LogInformation("Checking connection to the pedal...");
-        var connectionResult = await CheckConnectionAsync();
-        if (connectionResult == null)
+        var authInfo = await CheckConnectionAsync();
+        if (authInfo == null)
         {
             _log.LogError("Connection error, aborting");
             _log.LogTrace("Connection info is null!");
@@ -400,7 +400,7 @@ public class FirmwareService : IFirmwareService
         {
             // New connection
             _log.LogInformation("Not connected via SFTP yet, connecting...");
-            connection = _sftpService.CreateConnection(connectionResult);
+            connection = _sftpService.CreateConnection(authInfo);
 
             var connectResult = await ConnectAsync(connection);
 
@@ -469,29 +469,29 @@ public class FirmwareService : IFirmwareService
 
         var unpackFolder = session.UnpackResult!.ExtractFolder;
 
-        var fileNamesList = session.UnpackResult.Files.GetNodes()
+        var fileNodes = session.UnpackResult.Files.GetNodes()
             .Where(i => i.Type != Utils.Files.Models.NodeType.Directory)
             .ToList();
 
-        var foundStm32Firmware = false;
-        var foundStSpinFirmware = false;
+        var foundVersionFile = false;
+        var foundFirmwareFile = false;
 
-        foreach (var file in fileNamesList)
+        foreach (var file in fileNodes)
         {
             if (file.FullName.EndsWith(FirmwareArchiveData.VersionFile))
-                foundStm32Firmware = true;
+                foundVersionFile = true;
             else if (file.FullName.EndsWith(FirmwareArchiveData.FirmwareFile))
-                foundStSpinFirmware = true;
+                foundFirmwareFile = true;
         }
 
-        if (!foundStm32Firmware || !foundStSpinFirmware)
+        if (!foundVersionFile || !foundFirmwareFile)
         {
             _log.LogError("Aborting upload: couldn't find important files");
             return new UpdateSessionResult(session, UpdateStatus.BadFirmwareFile);
         }
 
         // Sending currently each file separately
-        foreach (var fileNode in fileNamesList)
+        foreach (var fileNode in fileNodes)
         {
             if (fileNode.FullName.Equals(FirmwareArchiveData.VersionFile, StringComparison.OrdinalIgnoreCase))
                 // The remote version file will be updated in the last operation
@@ -513,7 +513,7 @@ public class FirmwareService : IFirmwareService
         _log.LogTrace("Uploading .version file...");
 
         var uploaded = await SendFileAsync(session.SftpConnection!,
-            unpackFolder + fileNamesList.First(i => i.Name.EndsWith(FirmwareArchiveData.VersionFile, StringComparison.OrdinalIgnoreCase)).FullName,
+            unpackFolder + fileNodes.First(i => i.Name.EndsWith(FirmwareArchiveData.VersionFile, StringComparison.OrdinalIgnoreCase)).FullName,
             remotePath);
 
         return uploaded != RequestStatus.Ok

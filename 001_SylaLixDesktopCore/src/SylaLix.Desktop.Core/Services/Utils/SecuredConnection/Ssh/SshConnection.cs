@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 namespace SylaLix.Desktop.Core.Services.Utils.SecuredConnection.Ssh;
 
 /// <summary>
-/// ssh StandardConnection
+/// Connection to a host via ssh
 /// </summary>
 public class SshConnection : ISshConnection
 {
