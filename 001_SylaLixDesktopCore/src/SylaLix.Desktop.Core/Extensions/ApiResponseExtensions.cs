@@ -15,9 +15,9 @@ public static class ApiResponseExtensions
                 PropertyNamingPolicy = JsonNamingPolicy.CamelCase
             };
 
-            var data = JsonSerializer.Deserialize<T>(response.Data!, options);
+            var data = JsonSerializer.Deserialize<T>(response.Data, options);
 
-            return new DataResult<T>(data, (int)response.Count!, "");
+            return new DataResult<T>(data, response.Count, "");
         }
 
         return new(default(T), 0, $"Error while retrieving data from the remote server: {response.Status}.");

@@ -192,8 +192,7 @@ public class FirmwareService : IFirmwareService
                 _log.LogTrace("No firmware files found on PC");
                 return new UpdateSessionResult(session, UpdateStatus.NoFirmware);
             default:
-                var version = info.Version;
-                _log.LogTrace("Found local firmware: {Version}", version);
+                _log.LogTrace("Found local firmware: {Version}", info.Version);
                 session.LocalFirmwareVersion = info;
                 return new UpdateSessionResult(session, UpdateStatus.Ok);
         }
@@ -216,13 +215,11 @@ public class FirmwareService : IFirmwareService
             return null;
         }
 
-        var versions = result.Files;
-
         var versionsList = new List<FirmwareVersion>();
 
         FirmwareVersion parsedVersion = default!;
 
-        foreach (var file in versions)
+        foreach (var file in result.Files)
         {
             var version =
                 !string.IsNullOrEmpty(file.Extension) ? file.Name.Replace(file.Extension, "") : file.Name;
@@ -262,12 +259,9 @@ public class FirmwareService : IFirmwareService
         {
             _log.LogError("Could not get latest firmware from the server");
             _log.LogError("Got an API error");
-            var uri = apiException.Uri?.ToString();
-            var status = apiException.StatusCode.ToString();
-            var statusInt = (int) apiException.StatusCode;
-
-            _log.LogError("Tried to connect to {Server}", uri);
-            _log.LogError("Got status code {StatusInt} ({Status})", statusInt, status);
+            _log.LogError("Tried to connect to {Server}", apiException.Uri?.ToString());
+            _log.LogError("Got status code {StatusInt} ({Status})", (int) apiException.StatusCode,
+                apiException.StatusCode.ToString());
 
             return new UpdateSessionResult(session, UpdateStatus.FetchingError);
         }
@@ -338,8 +332,7 @@ public class FirmwareService : IFirmwareService
         if (downloadResult.Status != DownloadStatus.Ok)
         {
             _log.LogError("Fetching error, stopping download");
-            var logStatus = downloadResult.Status;
-            _log.LogTrace("Status is {LogStatus}", logStatus);
+            _log.LogTrace("Status is {LogStatus}", downloadResult.Status);
             return new UpdateSessionResult(session, UpdateStatus.FetchingError);
         }
 
@@ -348,9 +341,7 @@ public class FirmwareService : IFirmwareService
         session.LocalSavePath = _localFirmwareFolder + session.LatestFirmwareVersion!.Version +
                                 SystemVariables.PathSeparator;
 
-        var unpackPath = session.LocalSavePath;
-
-        _log.LogInformation("Unpacking the archive to {LogUnpackPath}", unpackPath);
+        _log.LogInformation("Unpacking the archive to {LogUnpackPath}", session.LocalSavePath);
 
         var unpackResult = await UnpackAsync(session, savePath);
 
@@ -584,10 +575,8 @@ public class FirmwareService : IFirmwareService
 
             var entryNames = archive.Entries.Where(k => k.Type != EntryType.Directory).Select(i => i.Key).ToList();
 
-            var fwFile = FirmwareArchiveData.FirmwareFile;
-            var versionFile = FirmwareArchiveData.VersionFile;
-
-            if (!(entryNames.Any(i => i.Contains(fwFile)) && entryNames.Any(i => i.Contains(versionFile))))
+            if (!(entryNames.Any(i => i.Contains(FirmwareArchiveData.FirmwareFile)) &&
+                  entryNames.Any(i => i.Contains(FirmwareArchiveData.VersionFile))))
             {
                 _log.LogError("Bad archive: couldn't find important files");
                 return UnpackResult.Failed;

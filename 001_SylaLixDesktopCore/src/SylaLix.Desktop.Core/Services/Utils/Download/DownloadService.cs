@@ -1,6 +1,4 @@
-using System.Net;
 using SylaLix.Desktop.Core.Extensions;
-using SylaLix.Desktop.Core.Services.Utils.Download;
 using SylaLix.Desktop.Core.Services.Utils.Files;
 using Microsoft.Extensions.Logging;
 

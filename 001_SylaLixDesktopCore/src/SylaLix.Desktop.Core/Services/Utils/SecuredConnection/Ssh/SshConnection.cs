@@ -63,7 +63,7 @@ public class SshConnection : ISshConnection
 
     ~SshConnection()
     {
-        ((ISecuredConnection)this).Disconnect();
+        Disconnect();
         ConsoleStream?.Close();
     }
 
@@ -191,10 +191,9 @@ public class SshConnection : ISshConnection
             if (!Connected)
                 return new SshResult<string>(SshStatus.Failed, RequestStatus.NotConnected);
 
-            byte[] dataBuffer = new byte[ConsoleStream.Length];
-            var buffer = new Memory<byte>(dataBuffer);
+            byte[] buffer = new byte[ConsoleStream.Length];
             await ConsoleStream.ReadAsync(buffer);
-            string data = System.Text.Encoding.UTF8.GetString(buffer.ToArray());
+            string data = System.Text.Encoding.UTF8.GetString(buffer);
             return new SshResult<string>(SshStatus.Ok, RequestStatus.Ok, data);
         }
         catch(SshConnectionException)
